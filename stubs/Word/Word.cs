@@ -6,11 +6,30 @@ using System.Text;
 
 namespace Word
 {
-	public enum WdConstants { wdToggle }
-	public enum WdTableFieldSeparator { wdSeparateByTabs }
-	public enum WdTableFormat { wdTableFormatNone }
-	public enum WdUnits { wdLine, wdStory }
-	public enum WdMovementType { wdExtend }
+	public enum WdConstants
+	{
+		wdToggle
+	}
+
+	public enum WdTableFieldSeparator
+	{
+		wdSeparateByTabs
+	}
+
+	public enum WdTableFormat
+	{
+		wdTableFormatNone
+	}
+
+	public enum WdUnits
+	{
+		wdLine, wdStory
+	}
+
+	public enum WdMovementType
+	{
+		wdExtend
+	}
 
 	/// <summary>
 	/// The application: its documents, and the selection of the active one.
