@@ -21,19 +21,19 @@ namespace DBDocumentor.Tests
 				timer.Interval = 100;
 				timer.Tick += (s, e) =>
 				{
-					foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-					{
-						seen.AddRange(new[] { form.Text, form.Controls["fileName"].GetType().Name, form.Controls["databaseName"].GetType().Name, form.Controls["btnGenerate"].Text });
-						form.Close();
-					}
 					//Never wait on a window that did not open
 					if (++ticks > 100)
 						Application.Exit();
+					foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+					{
+						seen.Add(form.Text + "|" + (form.Controls["fileName"] is TextBox) + "|" + (form.Controls["databaseName"] is TextBox) + "|" + form.Controls["btnGenerate"]?.Text);
+						form.Close();
+					}
 				};
 				timer.Start();
 				typeof(Documentor).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 			}
-			Assert.Equal(new[] { "DB Documenter", "TextBox", "TextBox", "Generate Word Document" }, seen);
+			Assert.Equal(new[] { "DB Documenter|True|True|Generate Word Document" }, seen);
 		}
 
 		[Fact]
