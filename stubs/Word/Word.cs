@@ -1,6 +1,7 @@
 //Plain stand-in for Microsoft Word's automation types, not Word itself: only the members that
 //Documentor calls. Each document keeps its typed text, and saving writes it as plain text.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -36,6 +37,10 @@ namespace Word
 	/// </summary>
 	public class _Application
 	{
+		/// <summary>
+		/// Every application started, as the process list would show them.
+		/// </summary>
+		public static List<_Application> Running = new List<_Application>();
 		public bool Visible;
 		public Documents Documents;
 		internal _Document active;
@@ -43,6 +48,7 @@ namespace Word
 		public _Application()
 		{
 			Documents = new Documents(this);
+			Running.Add(this);
 		}
 
 		/// <summary>
@@ -152,6 +158,11 @@ namespace Word
 				start = Math.Min(value, Text.Length);
 				end = Math.Max(end, start);
 			}
+		}
+
+		public int End
+		{
+			get { return end; }
 		}
 
 		/// <summary>

@@ -43,7 +43,8 @@ namespace DBDocumentor.Tests
 			Psql("postgres", "CREATE DATABASE dbdocumentor_test");
 			Psql("dbdocumentor_test", "CREATE TABLE customer (id int NOT NULL, name varchar(40), notes text); CREATE TABLE orders (order_no bigint NOT NULL, item varchar(10) NOT NULL)");
 			string file = Path.GetTempFileName();
-			Assert.Empty(Generate(file, "dbdocumentor_test"));
+			//A database with no tables first, then one with two
+			Assert.Empty(Generate(file, "postgres", "dbdocumentor_test"));
 			string text = File.ReadAllText(file);
 			string header = "\nField Name \tData Type \tSize\tRequired\n";
 			foreach (string expected in new[] { "customer" + header, "orders" + header, "\nid\tint4\t4\t0\n", "\nname\tvarchar\t40\t8\n", "\nnotes\ttext\t-1\t8\n", "\norder_no\tint8\t8\t0\n", "\nitem\tvarchar\t10\t0\n" })
@@ -56,12 +57,13 @@ namespace DBDocumentor.Tests
 			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".doc");
 			Assert.Equal(new[] { "DBDocumentor" }, Generate(file, "dbdocumentor_missing"));
 			Assert.False(File.Exists(file));
+			Assert.DoesNotContain(Word._Application.Running, app => !app.Visible);
 		}
 
 		/// <summary>
-		/// Fills in the form, clicks "Generate Word Document" and returns the titles of the message boxes that it opened, each closed by a timer.
+		/// Fills in the form, clicks "Generate Word Document" for each database and returns the titles of the message boxes that it opened, each closed by a timer.
 		/// </summary>
-		static List<string> Generate(string file, string database)
+		static List<string> Generate(string file, params string[] databases)
 		{
 			List<string> boxes = new List<string>();
 			using (Documentor form = new Documentor())
@@ -69,7 +71,6 @@ namespace DBDocumentor.Tests
 			{
 				form.Show();
 				form.Controls["fileName"].Text = file;
-				form.Controls["databaseName"].Text = database;
 				timer.Interval = 100;
 				timer.Tick += (s, e) =>
 				{
@@ -80,7 +81,11 @@ namespace DBDocumentor.Tests
 					}
 				};
 				timer.Start();
-				((Button)form.Controls["btnGenerate"]).PerformClick();
+				foreach (string database in databases)
+				{
+					form.Controls["databaseName"].Text = database;
+					((Button)form.Controls["btnGenerate"]).PerformClick();
+				}
 			}
 			return boxes;
 		}

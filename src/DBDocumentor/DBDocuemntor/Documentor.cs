@@ -161,13 +161,12 @@ namespace DBDocumentor
 			Word._Document wordDoc = null;
 			//Initialize ProgressBar
 			progressBar.Minimum = 0;
-			progressBar.Value = 1;
+			progressBar.Value = 0;
 			progressBar.Step = 1;
 			try
 			{
-				//Define new Word application and define string for filename and connection
+				//Define string for filename and connection
 				//to the SqlServer and convert text input to old non object types for file output.
-				wordApp = new Word.Application();
 				object filename = (String)fileName.Text;
 				object f = false;
 				object t = true;
@@ -179,6 +178,8 @@ namespace DBDocumentor
 				SqlConnection myConnection = new SqlConnection(dbConnection);
 				//Open SQL Connection
 				myConnection.Open();
+				//Define new Word application once the connection is open
+				wordApp = new Word.Application();
 				//Make Word Visible
 				wordApp.Visible = true;
 				wordApp.Activate();
@@ -263,7 +264,7 @@ namespace DBDocumentor
 						object oMove = Word.WdMovementType.wdExtend;
 						wordApp.Selection.EndKey(ref oUnit,ref  oMove);
 						//Move the cursor to the end of this position
-						wordApp.Selection.Start = nEndPos + 20;
+						wordApp.Selection.Start = wordApp.Selection.End;
 						//Extend the selection by five lines.
 						oUnit = Word.WdUnits.wdLine;
 						object oCount = 5;
