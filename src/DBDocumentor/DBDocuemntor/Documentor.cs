@@ -10,10 +10,10 @@ namespace DBDocumentor
 	public class Documentor : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.Button btnGenerate;
-		private System.Windows.Forms.Label lblFilename;
+		private System.Windows.Forms.Label lblDatabase;
 		private System.Windows.Forms.TextBox databaseName;
 		private System.Windows.Forms.TextBox fileName;
-		private System.Windows.Forms.Label lblDatabase;
+		private System.Windows.Forms.Label lblFilename;
 		private System.Windows.Forms.ProgressBar progressBar;
 		private System.Windows.Forms.Label processing;
 		private int nEndPos = 0;
@@ -63,9 +63,9 @@ namespace DBDocumentor
 		{
 			this.btnGenerate = new System.Windows.Forms.Button();
 			this.databaseName = new System.Windows.Forms.TextBox();
-			this.lblFilename = new System.Windows.Forms.Label();
-			this.fileName = new System.Windows.Forms.TextBox();
 			this.lblDatabase = new System.Windows.Forms.Label();
+			this.fileName = new System.Windows.Forms.TextBox();
+			this.lblFilename = new System.Windows.Forms.Label();
 			this.progressBar = new System.Windows.Forms.ProgressBar();
 			this.processing = new System.Windows.Forms.Label();
 			this.SuspendLayout();
@@ -87,12 +87,12 @@ namespace DBDocumentor
 			this.databaseName.TabIndex = 1;
 			this.databaseName.Text = "";
 			// 
-			// lblFilename
+			// lblDatabase
 			// 
-			this.lblFilename.Location = new System.Drawing.Point(8, 64);
-			this.lblFilename.Name = "lblFilename";
-			this.lblFilename.TabIndex = 2;
-			this.lblFilename.Text = "Database Name";
+			this.lblDatabase.Location = new System.Drawing.Point(8, 64);
+			this.lblDatabase.Name = "lblDatabase";
+			this.lblDatabase.TabIndex = 2;
+			this.lblDatabase.Text = "Database Name";
 			// 
 			// fileName
 			// 
@@ -102,13 +102,13 @@ namespace DBDocumentor
 			this.fileName.TabIndex = 0;
 			this.fileName.Text = "";
 			// 
-			// lblDatabase
+			// lblFilename
 			// 
-			this.lblDatabase.Location = new System.Drawing.Point(8, 32);
-			this.lblDatabase.Name = "lblDatabase";
-			this.lblDatabase.Size = new System.Drawing.Size(100, 16);
-			this.lblDatabase.TabIndex = 4;
-			this.lblDatabase.Text = "Path & Filename(doc)";
+			this.lblFilename.Location = new System.Drawing.Point(8, 32);
+			this.lblFilename.Name = "lblFilename";
+			this.lblFilename.Size = new System.Drawing.Size(100, 16);
+			this.lblFilename.TabIndex = 4;
+			this.lblFilename.Text = "Path & Filename(doc)";
 			// 
 			// progressBar
 			// 
@@ -131,10 +131,10 @@ namespace DBDocumentor
 			this.ClientSize = new System.Drawing.Size(292, 270);
 			this.Controls.Add(this.processing);
 			this.Controls.Add(this.progressBar);
-			this.Controls.Add(this.lblDatabase);
+			this.Controls.Add(this.lblFilename);
 			this.Controls.Add(this.fileName);
 			this.Controls.Add(this.databaseName);
-			this.Controls.Add(this.lblFilename);
+			this.Controls.Add(this.lblDatabase);
 			this.Controls.Add(this.btnGenerate);
 			this.Name = "Documentor";
 			this.Text = "DB Documenter";
