@@ -167,9 +167,8 @@ namespace DBDocumentor
 			{
 				//Define string for filename and connection
 				//to the SqlServer and convert text input to old non object types for file output.
-				object filename = (String)fileName.Text;
+				object filename = fileName.Text;
 				object f = false;
-				object t = true;
 				object mType = Type.Missing;
 				SqlConnectionStringBuilder csb = new SqlConnectionStringBuilder("Integrated Security=SSPI;Server=dbserver.example;Persist Security Info=False");
 				csb.InitialCatalog = databaseName.Text;
